@@ -430,10 +430,11 @@ public class GamePlayManager : MonoBehaviour
 	}
 	public bool test_LoadTestKifu()
 	{
-		return true;
+		return ProcKifuRead();
 	}
 	public void setAutoSavedKifuFileName()
 	{
+		app.m_lastKifuName = "autokifu" + (app.m_nKifuCount + 1) + ".dat";
 	}
 	public void Init_Game()
 	{
@@ -1710,8 +1711,8 @@ public class GamePlayManager : MonoBehaviour
 			EndApply();
 			break;
         case MSG_KIFUSAVE:
-            string title = string.Empty;
-			string date = string.Empty;
+            string title = kifuSaveTitle;
+			string date = kifuSaveDate;
 			app.m_lastKifuName	=title + date;
 			m_viewGame_OnSave();
             break;
@@ -2178,7 +2179,10 @@ public class GamePlayManager : MonoBehaviour
     {
         string title = "MyGame";
         string date = DateTime.Now.ToString("MM-dd-yyyy HH:mm:ss");
+        kifuSaveTitle = title;
+        kifuSaveDate = date;
     }
+    private string kifuSaveTitle, kifuSaveDate;
     public void Release()
     {
         
@@ -2392,6 +2396,7 @@ public class GamePlayManager : MonoBehaviour
 	public bool ProcKifuRead()
 	{
 		int nReturn;
+		m_KifuFileName = app.m_readKifuName;
 
 		nReturn
 
