@@ -85,7 +85,7 @@ public class RuleTests : Game
 	[InlineData("OU59 vKA95", 0, true)]
 	[InlineData("vOU51 KI52", 1, true)]
 	[InlineData("vOU51 KI53", 1, false)]
-	public void Check_(string pieces, int side, bool expected)
+	public void CheckOuteStatusSeesAttacks(string pieces, int side, bool expected)
 	{
 		short[] board = Board(pieces);
 		byte[] up = new byte[8], down = new byte[8];
