@@ -160,6 +160,20 @@ public class MLayer
 		for (m_nCurPos = 0; m_nCurPos < n; m_nCurPos++)
 			DoMove(m_pKifu[m_nCurPos]);
 	}
+	// a move as six numbers in MOVE field order (the engine's and the kifu file's form), and back
+	private static short[] Numbers(MOVE move)
+	{
+		return new short[] { move.nSrcPos, move.nDstPos, move.nNaru, move.nSrcKind, move.nDstKind, move.nProperty };
+	}
+	private static void SetMove(MOVE move, short[] nNumbers, int nOffset)
+	{
+		move.nSrcPos = nNumbers[nOffset];
+		move.nDstPos = nNumbers[nOffset + 1];
+		move.nNaru = nNumbers[nOffset + 2];
+		move.nSrcKind = nNumbers[nOffset + 3];
+		move.nDstKind = nNumbers[nOffset + 4];
+		move.nProperty = nNumbers[nOffset + 5];
+	}
 	private static short Flip(short nKind)
 	{
 		return (nKind == 0) ? nKind : (short)(nKind ^ 0x80);
@@ -242,12 +256,7 @@ public class MLayer
 			return nResult;
 		move.nDstKind = m_nBoard[move.nDstPos];
 		MOVE kifu = m_pKifu[m_nCurPos];
-		kifu.nSrcPos = move.nSrcPos;
-		kifu.nDstPos = move.nDstPos;
-		kifu.nNaru = move.nNaru;
-		kifu.nSrcKind = move.nSrcKind;
-		kifu.nDstKind = move.nDstKind;
-		kifu.nProperty = move.nProperty;
+		SetMove(kifu, Numbers(move), 0);
 		DoMove(kifu);
 		m_nCurPos++;
 		m_nKifuSize = m_nCurPos;
@@ -258,12 +267,7 @@ public class MLayer
 		move.ResetVal();
 		if (m_nCurPos == 0)
 			return;
-		MOVE last = m_pKifu[m_nCurPos - 1];
-		move.nSrcPos = last.nSrcPos;
-		move.nDstPos = last.nDstPos;
-		move.nNaru = last.nNaru;
-		move.nSrcKind = last.nSrcKind;
-		move.nDstKind = last.nDstKind;
+		SetMove(move, Numbers(m_pKifu[m_nCurPos - 1]), 0);
 		if (m_bRotated)
 			RotateMove(ref move);
 	}
@@ -331,10 +335,7 @@ public class MLayer
 		data.turn = m_nStartTurn;
 		data.moves = new short[m_nKifuSize * 6];
 		for (int i = 0; i < m_nKifuSize; i++)
-		{
-			MOVE move = m_pKifu[i];
-			Array.Copy(new short[] { move.nSrcPos, move.nDstPos, move.nNaru, move.nSrcKind, move.nDstKind, move.nProperty }, 0, data.moves, i * 6, 6);
-		}
+			Array.Copy(Numbers(m_pKifu[i]), 0, data.moves, i * 6, 6);
 		data.ended = m_bEnded;
 		try
 		{
@@ -371,15 +372,7 @@ public class MLayer
 		m_nStartTurn = data.turn;
 		m_nKifuSize = data.moves.Length / 6;
 		for (int i = 0; i < m_nKifuSize; i++)
-		{
-			MOVE move = m_pKifu[i];
-			move.nSrcPos = data.moves[i * 6];
-			move.nDstPos = data.moves[i * 6 + 1];
-			move.nNaru = data.moves[i * 6 + 2];
-			move.nSrcKind = data.moves[i * 6 + 3];
-			move.nDstKind = data.moves[i * 6 + 4];
-			move.nProperty = data.moves[i * 6 + 5];
-		}
+			SetMove(m_pKifu[i], data.moves, i * 6);
 		if (SS_CheckKifu(m_nKifuSize) == 0)
 			return 0;
 		m_bEnded = data.ended;
@@ -466,12 +459,7 @@ public class MLayer
 		short[] nMove = new short[6];
 		int[] nResult = new int[1];
 		ShogiEngine.GetMoves(ShogiEngine.m_nEngine, ref nMove, ref nResult, m_nTurn);
-		move.nSrcPos = nMove[0];
-		move.nDstPos = nMove[1];
-		move.nNaru = nMove[2];
-		move.nSrcKind = nMove[3];
-		move.nDstKind = nMove[4];
-		move.nProperty = nMove[5];
+		SetMove(move, nMove, 0);
 		MOVE last = (m_nCurPos > 0) ? m_pKifu[m_nCurPos - 1] : null;
 		if (nResult[0] == ShogiEngine.SS_TUMI_ONCOM && last != null && last.nSrcPos == 255 && (last.nSrcKind & 0x0f) == 1)
 			return ShogiEngine.SS_UTIHU_TUME;
