@@ -410,8 +410,9 @@ public class GamePlayManager : MonoBehaviour
 	}
 	public void OnLoad()
 	{
-		ProcKifuRead();
-		if (m_nKifuKind == 0)
+		if (!ProcKifuRead())
+			SetMsg(MSG_READ_FAIL, true);
+		else if (m_nKifuKind == 0)
 			OnReplay();
 		else
 		{

@@ -228,6 +228,11 @@ public class PlayTests : Game
 		Load("OU59 vOU51", moves: "59-58", ended: true);
 		Assert.True(view.isGameReplay());
 		Assert.Equal(" OU ", Cell(58));
+
+		view = Host.Build();
+		Run("app m_readKifuName missing.dat", "app m_bKifuRead true", "start");
+		Assert.Equal("棋譜の読込が失敗しました。 [OK]", Host.Message());
+		Assert.False(view.isGamePlay());
 	}
 
 	[Fact]

@@ -91,10 +91,4 @@ public class RuleTests : Game
 		byte[] up = new byte[8], down = new byte[8];
 		Assert.Equal(expected, layer.CheckOuteStatus(ref board, ref up, ref down, side));
 	}
-
-	[Fact]
-	public void ReadingAMissingKifuFails()
-	{
-		Assert.Equal(0, layer.SS_ReadKifu("missing.dat", 0, 0, 1));
-	}
 }
