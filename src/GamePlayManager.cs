@@ -989,7 +989,7 @@ public class GamePlayManager : MonoBehaviour
 		case 2:
 			{
 				short nDstKind;	// 移動先の相手の駒
-				nDstKind = m_nLocalBoard[move.nDstPos];
+				nDstKind = m_nLocalBoard[app.m_Layer.m_bRotated ? 0xaa - move.nDstPos : move.nDstPos];
 				
 				MOVE tmpmove = new MOVE();
 				tmpmove.nSrcPos = move.nSrcPos;
@@ -1847,7 +1847,7 @@ public class GamePlayManager : MonoBehaviour
 			obj.name = (x+1).ToString();
         	obj.SetActive(true);
         	obj.GetComponent<KomaObject>().KomaType = KomaObject.BoardType.Up;
-			downKomas[x] = obj;
+			upKomas[x] = obj;
 		}
 	}
 	#region Animations
