@@ -1298,7 +1298,7 @@ public class GamePlayManager : MonoBehaviour
 		
 		if( m_nSeniti != 0)
 		{
-			SetMsg( (byte)(PKLEFT + m_nSeniti - 1) );	// 千日手の
+			SetMsg( (byte)(MSG_SENNITITE + m_nSeniti - 1) );	// 千日手の
 			m_nSeniti = 0;
 			enableUserAction(true);
 		}
