@@ -1202,16 +1202,16 @@ public class GamePlayManager : MonoBehaviour
 			
 			PLAY_SETTING setting = new PLAY_SETTING();
 			app.m_Layer.SS_GetPlayInfo(ref setting);
-			int nPosSrc = 0, nPosDst = 0;
+			int nPosX = 0, nPosY = 0;
 			if( setting.nUpPlayer == 1)
 			{
-				nPosSrc = (move.nDstPos & 0x0f);
-				nPosDst = (move.nDstPos >> 4 & 0x0f);
+				nPosX = (move.nDstPos & 0x0f);
+				nPosY = (move.nDstPos >> 4 & 0x0f);
 			}	
 			else
 			{
-				nPosSrc = 10 - move.nDstPos & 0x0f;
-				nPosDst = 10 - (move.nDstPos >> 4) & 0x0f;
+				nPosX = 10 - move.nDstPos & 0x0f;
+				nPosY = 10 - (move.nDstPos >> 4) & 0x0f;
 			}
 			
 			short nKind = 0;
@@ -1220,7 +1220,7 @@ public class GamePlayManager : MonoBehaviour
 			byte[] m_nLocalDownDai = new byte[8];
 			app.m_Layer.SS_GetBoard(ref m_nLocalBoard, ref m_nLocalUpDai, ref m_nLocalDownDai);
 
-			nKind = m_nLocalBoard[nPosSrc + (nPosDst<<4)];
+			nKind = m_nLocalBoard[nPosX + (nPosY<<4)];
 			bool isOute = app.m_Layer.CheckOuteStatus(ref m_nLocalBoard, ref m_nLocalUpDai, ref m_nLocalDownDai, nKind > 128 ? 0 : 1);
 
 			if(isOute)
@@ -2546,12 +2546,12 @@ public class GamePlayManager : MonoBehaviour
 		GameObject CurrentBoardObj = transform.Find("ZoomView").gameObject;
 		GameObject board = transform.Find("ZoomView/SubBack").gameObject;
 		Vector3 BoardPanelPositionDelta = CurrentBoardObj.transform.localPosition - BoardPanelPosition;
-		Vector2 BoardPanelOffsetDetla = CurrentBoardObj.GetComponent<UIPanel>().clipOffset - BoardPanelOffset;
+		Vector2 BoardPanelOffsetDelta = CurrentBoardObj.GetComponent<UIPanel>().clipOffset - BoardPanelOffset;
 		while(board.transform.localScale.x > 1)
 		{
 			float scaleDelta = board.transform.localScale.x - 1;
 			CurrentBoardObj.transform.localPosition = BoardPanelPosition + BoardPanelPositionDelta * scaleDelta;
-			CurrentBoardObj.GetComponent<UIPanel>().clipOffset = BoardPanelOffset + BoardPanelOffsetDetla * scaleDelta;
+			CurrentBoardObj.GetComponent<UIPanel>().clipOffset = BoardPanelOffset + BoardPanelOffsetDelta * scaleDelta;
 			yield return new WaitForSeconds(0.001f);
 		}
 		CurrentBoardObj.transform.localPosition = BoardPanelPosition;
