@@ -750,7 +750,7 @@ public class GamePlayManager : MonoBehaviour
 		{
 			if( m_nDownDai[i] > 0 )
 			{
-				k = (int)m_nDownDai[i];
+				k = m_nDownDai[i];
 				pt = downDaiObj.transform.Find(i.ToString()).gameObject.GetComponent<KomaObject>();
 				Draw_Koma((byte)i, pt);
 				if( k < 2 )
@@ -768,7 +768,7 @@ public class GamePlayManager : MonoBehaviour
 			}
 			if( m_nUpDai[i] > 0)
 			{
-				k = (int)m_nUpDai[i];
+				k = m_nUpDai[i];
 				pt = upDaiObj.transform.Find(i.ToString()).gameObject.GetComponent<KomaObject>();
 				Draw_Koma((byte)(i | 0x80), pt);
 				if( k < 2 )
@@ -916,7 +916,7 @@ public class GamePlayManager : MonoBehaviour
 					nSrcKind2 |= 0x80;
 			}
 			
-			nResult = app.m_Layer.SS_CheckMoveable((short)255, nPos2, nSrcKind2);
+			nResult = app.m_Layer.SS_CheckMoveable(255, nPos2, nSrcKind2);
 			if( nResult == 0)
 			{
 				m_byMovablePos[m_nMovablePosNum] = (short)nPosTo;
@@ -1152,10 +1152,7 @@ public class GamePlayManager : MonoBehaviour
 			return;
 
 		MOVE move = new MOVE();
-		int ret = 0;
-		ret = app.m_Layer.SS_GetMove(ref move);
-		
-		m_nResult = ret;
+		m_nResult = app.m_Layer.SS_GetMove(ref move);
 		findMove = move;
 
 	}
@@ -1712,9 +1709,7 @@ public class GamePlayManager : MonoBehaviour
 			EndApply();
 			break;
         case MSG_KIFUSAVE:
-            string title = kifuSaveTitle;
-			string date = kifuSaveDate;
-			app.m_lastKifuName	=title + date;
+			app.m_lastKifuName	=kifuSaveTitle + kifuSaveDate;
 			m_viewGame_OnSave();
             break;
 		case MSG_SAVE_CONFIRM :
@@ -2178,10 +2173,8 @@ public class GamePlayManager : MonoBehaviour
 
     private void setDefaultValueForKifuSave()
     {
-        string title = "MyGame";
-        string date = DateTime.Now.ToString("MM-dd-yyyy HH:mm:ss");
-        kifuSaveTitle = title;
-        kifuSaveDate = date;
+        kifuSaveTitle = "MyGame";
+        kifuSaveDate = DateTime.Now.ToString("MM-dd-yyyy HH:mm:ss");
     }
     private string kifuSaveTitle, kifuSaveDate;
     public void Release()
@@ -2399,9 +2392,7 @@ public class GamePlayManager : MonoBehaviour
 		int nReturn;
 		m_KifuFileName = app.m_readKifuName;
 
-		nReturn
-
-		= app.m_Layer.SS_ReadKifu(m_KifuFileName,
+		nReturn = app.m_Layer.SS_ReadKifu(m_KifuFileName,
                                     app.m_nGameKind,
                                     app.m_nFirstPlayer,
                                     app.m_nLevel+1);
